@@ -267,7 +267,7 @@ public class GameController : MonoBehaviour
         {
             currentQuest = levels[currentLevel].quests[PlayerPrefs.GetInt("qid",0)];
             var oldQuest = currentQuest.type;
-            var newQuest = QuestType.COINS;
+            var newQuest = QuestType.COLLECT_COINS;
             var i = 0;
             
             // Rerolls until the quest type differs from the previous one, except on level 0; a
@@ -353,7 +353,7 @@ public class GameController : MonoBehaviour
         
             AudioManager.instance.PlayClip("coin");
 
-            if (currentQuest.type == QuestType.COINS)
+            if (currentQuest.type == QuestType.COLLECT_COINS)
             {
                 AudioManager.instance.PlayClip("step");
                 currentQuestValue++;
@@ -593,4 +593,22 @@ public class QuestText
 {
     public QuestType type;
     public string text;
+}
+
+public enum gameState
+{
+    MENU,
+    WAITING_TO_PLAY,
+    PLAYING
+}
+
+public enum QuestType
+{
+    COLLECT_COINS,
+    SLOW_WALL,
+    LAUNCHER,
+    TELEPORT,
+    TELEPORT_PAST,
+    SWITCH_LIGHT,
+    LAVA_FLOOR
 }

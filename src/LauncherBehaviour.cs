@@ -27,7 +27,7 @@ public class LauncherBehaviour : MonoBehaviour
 
     public void Launch()
     {
-        PoolData pd = KeplerPool.instance.Spawn(PoolItemType.BALL, new Vector3(transform.position.x, transform.position.y, -0.8f), ballPrefab.transform.rotation);
+        PoolData pd = FenberioPool.instance.Spawn(PoolItemType.BALL, new Vector3(transform.position.x, transform.position.y, -0.8f), ballPrefab.transform.rotation);
         // Pooled balls may keep an old velocity, so it is zeroed before the impulse.
         pd.GetComponent<Rigidbody>().velocity = Vector3.zero;
         pd.GetComponent<Rigidbody>().isKinematic = false;

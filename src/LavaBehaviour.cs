@@ -26,7 +26,7 @@ public class LavaBehaviour : MonoBehaviour
         this.toHeight = -100;
     }
 
-    public void UpdateHeight(int height, bool start)
+    public void UpdateHeight(int height, bool start = false)
     {
         if (start)
         {

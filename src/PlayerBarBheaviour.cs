@@ -441,3 +441,10 @@ public class PlayerBarBheaviour : MonoBehaviour
         }
     }
 }
+
+public enum direction
+{
+    NONE,
+    LEFT,
+    RIGHT
+}

@@ -15,9 +15,9 @@ public class SceneGenerator : MonoBehaviour
     /// </summary>
     public static SceneGenerator instance;
     [SerializeField]
-    public List<DataGeneratorHelper> helperPiecesList;
+    public List<PieceDataGeneratorHelper> helperPiecesList;
     [SerializeField]
-    public List<DataGeneratorHelper> helperPiecesList2;
+    public List<PieceDataGeneratorHelper> helperPiecesList2;
     [SerializeField]
     public List<SlotCase> slotCases;
     [SerializeField]
@@ -1259,4 +1259,228 @@ public class SceneGenerator : MonoBehaviour
     }
 
 
+}
+
+[System.Serializable]
+public class ZoneData
+{
+    public int id;
+    public List<IdsFile> ids;
+    public List<HoleRow> holesMap;
+    public List<SlotType> connectionFile;
+    public List<int> connectedZones;
+    public bool tutorialZone;
+}
+
+/// <summary>
+/// One row of slot ids, 10 wide.
+/// </summary>
+[System.Serializable]
+public class IdsFile
+{
+    public List<int> ids;
+}
+
+/// <summary>
+/// The four holes of one pair of slot rows.
+/// </summary>
+[System.Serializable]
+public class HoleRow
+{
+    public HoleData[] holes;
+}
+
+[System.Serializable]
+public class HoleData
+{
+    public bool upLeft;
+    public bool upRight;
+    public HoleType type;
+    public int tutorialID;
+    public List<PickUpType> pickups;
+    public List<ArtifactType> artifacts;
+}
+
+/// <summary>
+/// A hole placed in the running game, with what was spawned on it.
+/// </summary>
+public class GameHoleData
+{
+    public PickUpType pickup;
+    public ArtifactType artifact;
+    public HoleData data;
+    public int x;
+    public int y;
+    public Transform item;
+    public Transform helper;
+
+    public GameHoleData(PickUpType pickup, ArtifactType artifact, HoleData data, int x, int y)
+    {
+        this.pickup = pickup;
+        this.artifact = artifact;
+        this.data = data;
+        this.x = x;
+        this.y = y;
+    }
+}
+
+[System.Serializable]
+public class SlotCase
+{
+    public int id;
+    public SlotType type;
+    public Connection connections;
+    public bool isRamp;
+    public HoleSide side;
+    public Mesh mesh;
+    public Vector3 rotation;
+    public int prefabID;
+
+    public SlotCase()
+    {
+    }
+
+    public SlotCase(int id, SlotType type, Connection connections, bool isRamp, HoleSide side, Mesh mesh, Vector3 rotation)
+    {
+        this.id = id;
+        this.type = type;
+        this.connections = connections;
+        this.isRamp = isRamp;
+        this.side = side;
+        this.mesh = mesh;
+        this.rotation = rotation;
+    }
+}
+
+[System.Serializable]
+public class PieceMesh
+{
+    public Mesh[] meshes;
+}
+
+[System.Serializable]
+public class ArtifactProbability
+{
+    public ArtifactType type;
+    public float[] probs;
+}
+
+[System.Serializable]
+public class PrefabByPiece
+{
+    public int id;
+    public Mesh mesh;
+    public PoolItemType poolType;
+}
+
+/// <summary>
+/// What one zone spawned, recycled together.
+/// </summary>
+[System.Serializable]
+public class PoolList
+{
+    public List<PoolData> items;
+    public List<GameObject> objects;
+}
+
+[System.Serializable]
+public class TextureByArtifactType
+{
+}
+
+[System.Serializable]
+public class TextureByPickUpType
+{
+}
+
+public enum SlotType
+{
+    FREE,
+    WALL
+}
+
+public enum HoleType
+{
+    OPENED,
+    CLOSED
+}
+
+public enum HoleSide
+{
+    UP_LEFT,
+    UP_RIGHT,
+    DOWN_LEFT,
+    DOWN_RIGHT
+}
+
+public enum PickUpType
+{
+    NONE,
+    COIN,
+    CHECKPOINT,
+    INVINCIBLE
+}
+
+public enum ArtifactType
+{
+    NONE,
+    SLOW_WALL,
+    LAUNCHER,
+    TELEPORT_ENTER,
+    TELEPORT_EXIT,
+    TELEPORT_PAST_ENTER,
+    TELEPORT_PAST_EXIT,
+    LIGHT_OFF,
+    LIGHT_ON
+}
+
+/// <summary>
+/// Which nearby cells are free, as GetConnections sets them.
+/// </summary>
+[System.Flags]
+public enum Connection
+{
+    NONE = 0,
+    LEFT = 1 << 0,
+    DOUBLE_LEFT = 1 << 1,
+    UP_LEFT = 1 << 2,
+    UP_LEFT_DOUBLE = 1 << 3,
+    UP_CENTER = 1 << 4,
+    DOUBLE_UP = 1 << 5,
+    UP_RIGHT = 1 << 6,
+    UP_RIGHT_DOUBLE = 1 << 7,
+    RIGHT = 1 << 8,
+    DOUBLE_RIGHT = 1 << 9,
+    DOWN_RIGHT = 1 << 10,
+    DOWN_RIGHT_DOUBLE = 1 << 11,
+    DOWN_CENTER = 1 << 12,
+    DOUBLE_DOWN = 1 << 13,
+    DOWN_LEFT = 1 << 14,
+    DOWN_LEFT_DOUBLE = 1 << 15,
+    DOUBLE_LEFT_DOWN = 1 << 16,
+    DOUBLE_LEFT_UP = 1 << 17,
+    DOUBLE_UP_LEFT = 1 << 18,
+    DOUBLE_UP_RIGHT = 1 << 19,
+    DOUBLE_RIGHT_UP = 1 << 20,
+    DOUBLE_RIGHT_DOWN = 1 << 21,
+    DOUBLE_DOWN_RIGHT = 1 << 22,
+    DOUBLE_DOWN_LEFT = 1 << 23
+}
+
+public enum PoolItemType
+{
+    PIECE,
+    WALL_PIECE,
+    SIDE_WALL,
+    BOUNCE,
+    COIN,
+    CHECKPOINT,
+    INVINCIBLE,
+    SLOW_WALL,
+    LAUNCHER,
+    TELEPORT,
+    TELEPORT_PAST,
+    TURN_OFF,
+    HELPER,
+    BALL
 }

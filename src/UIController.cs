@@ -123,7 +123,7 @@ public class UIController : MonoBehaviour
     {
         // Only reachable from the initial menu, and never again once play has started, since
         // OnClickStartPlay clears canShowLevelPanel.
-        if (GameController.instance.state == GameController.GameState.INITIAL_MENU && canShowLevelPanel)
+        if (GameController.instance.state == gameState.MENU && canShowLevelPanel)
         {
             backgroundNewLevel.SetActive(true);
             newLevelPanel.SetActive(true);
