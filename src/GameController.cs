@@ -50,7 +50,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        urlBase = "http://203.0.113.10/api05";
+        urlBase = Environment.GetEnvironmentVariable("GAME_URL_BASE") ?? "http://203.0.113.10/api05";
         if (!PlayerPrefs.HasKey("lvl"))
         {
             PlayerPrefs.SetInt("lvl",0);

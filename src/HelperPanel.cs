@@ -24,6 +24,7 @@ public class HelperPanel : MonoBehaviour
     
     void Awake()
     {
+        instance = this;
     }
 
     /// <summary>
