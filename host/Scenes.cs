@@ -90,10 +90,14 @@ public static class Scenes
             case PoolItemType.WALL_PIECE:
                 go.AddComponent<PieceBehaviour>().floor = Floor("piece", go.transform).transform;
                 if (type == PoolItemType.WALL_PIECE)
+                {
                     go.tag = "wall";
+                    go.AddComponent<BoxCollider>();
+                }
                 break;
             case PoolItemType.BOUNCE:
                 go.tag = "rebotar";
+                go.AddComponent<BoxCollider>();
                 Make("spring", go.transform);
                 break;
             case PoolItemType.HELPER:
@@ -154,7 +158,7 @@ public static class Scenes
         Player.MakePrefab(floorPrefab);
         sg.floorPrefab = floorPrefab;
         sg.piecePrefab = FenberioPool.instance.prefabs[(int)PoolItemType.PIECE];
-        GameObject switchOn = Make("switchOnPrefab", null, typeof(SwitchOnBehaviour));
+        GameObject switchOn = Make("switchOnPrefab", null, typeof(BoxCollider), typeof(SwitchOnBehaviour));
         switchOn.tag = "switch";
         switchOn.GetComponent<SwitchOnBehaviour>().helper = Make("helper", switchOn.transform).transform;
         Player.MakePrefab(switchOn);
