@@ -71,6 +71,8 @@ public abstract class Harness : IDisposable
         Gc.OnMove();
     }
 
+    protected static T[] All<T>() => Player.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
+
     protected static GameHoleData Hole(Func<GameHoleData, bool> match) => Sg.holesInGame.First(h => match(h));
 
     /// <summary>Adds zones of this list, as the camera would, until one spawns the artifact.</summary>
