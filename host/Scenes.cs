@@ -157,7 +157,16 @@ public static class Scenes
         GameObject floorPrefab = Floor("floorPrefab", null);
         Player.MakePrefab(floorPrefab);
         sg.floorPrefab = floorPrefab;
-        sg.piecePrefab = FenberioPool.instance.prefabs[(int)PoolItemType.PIECE];
+        // The generator's prefab fields are the pool's prefabs of the same things.
+        var prefabs = new Dictionary<string, PoolItemType>
+        {
+            ["piecePrefab"] = PoolItemType.PIECE, ["sideWallPrefab"] = PoolItemType.SIDE_WALL, ["rebotarPrefab"] = PoolItemType.BOUNCE,
+            ["coinPrefab"] = PoolItemType.COIN, ["checkPointPrefab"] = PoolItemType.CHECKPOINT, ["invinciblePrefab"] = PoolItemType.INVINCIBLE,
+            ["slowWallPrefab"] = PoolItemType.SLOW_WALL, ["lanzaBolasPrefab"] = PoolItemType.LAUNCHER, ["teleportPrefab"] = PoolItemType.TELEPORT,
+            ["tpToPastPrefab"] = PoolItemType.TELEPORT_PAST, ["switchPrefab"] = PoolItemType.TURN_OFF, ["circularHelperPrefab"] = PoolItemType.HELPER
+        };
+        foreach (var prefab in prefabs)
+            typeof(SceneGenerator).GetField(prefab.Key).SetValue(sg, FenberioPool.instance.prefabs[(int)prefab.Value]);
         GameObject switchOn = Make("switchOnPrefab", null, typeof(BoxCollider), typeof(SwitchOnBehaviour));
         switchOn.tag = "switch";
         switchOn.GetComponent<SwitchOnBehaviour>().helper = Make("helper", switchOn.transform).transform;
