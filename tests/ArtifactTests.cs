@@ -98,17 +98,24 @@ public class ArtifactTests : Harness
         Assert.Equal(-0.8f, ball.transform.position.z, 3);
     }
 
+    /// <summary>Adds zones, as the camera would, until one is a lava zone, and steps into it.</summary>
+    GameHoleData EnterLava(int target)
+    {
+        Play(level: 3, questId: 2, target: target);
+        while (LavaBehaviour.instance.fromHeight < 0)
+            Sg.CreateZoneForGame(-1, true);
+        GameHoleData inZone = Hole(h => h.y > LavaBehaviour.instance.fromHeight && h.y < LavaBehaviour.instance.toHeight);
+        StepOnto(inZone);
+        game.Run(0.1f);
+        return inZone;
+    }
+
     [Fact]
     public void LavaRisesUnderThePlayerInALavaZoneAndKillsOnReachingThem()
     {
-        Play(level: 3, questId: 2, target: 1);
-        while (LavaBehaviour.instance.fromHeight < 0)
-            Sg.CreateZoneForGame(-1, true);
+        GameHoleData inZone = EnterLava(1);
         LavaBehaviour lava = LavaBehaviour.instance;
         Assert.True(lava.helper.gameObject.activeSelf);
-        GameHoleData inZone = Hole(h => h.y > lava.fromHeight && h.y < lava.toHeight);
-        StepOnto(inZone);
-        game.Run(0.1f);
         Assert.True(lava.lava.gameObject.activeSelf);
         float start = lava.lava.position.y;
         Assert.InRange(start, inZone.y - 7.5f, inZone.y - 7f);
@@ -122,12 +129,8 @@ public class ArtifactTests : Harness
     [Fact]
     public void PassingTheLavaZoneCountsForALavaQuestOnlyPastItsTop()
     {
-        Play(level: 3, questId: 2, target: 2);
-        while (LavaBehaviour.instance.fromHeight < 0)
-            Sg.CreateZoneForGame(-1, true);
+        EnterLava(2);
         LavaBehaviour lava = LavaBehaviour.instance;
-        StepOnto(Hole(h => h.y > lava.fromHeight && h.y < lava.toHeight));
-        game.Run(0.1f);
         Bar.transform.position = new Vector3(1, lava.toHeight, 0);
         game.Run(0.1f);
         Assert.False(lava.finished);
