@@ -88,12 +88,6 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time;
-            this.value = value;
-        }
     }
 
     /// <summary>Evaluates linearly between keys, clamped to the first and last.</summary>
