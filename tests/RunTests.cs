@@ -75,6 +75,10 @@ public class RunTests : Harness
         game.Do("tap right");
         Assert.Equal(3, Bar.transform.position.x, 3);
         Assert.Equal(edge.y + 1.5f, Bar.transform.position.y, 3);
+        var bouncer = All<PoolData>().First(p => p.type == PoolItemType.BOUNCE && p.transform.position.x > 4);
+        Bar.gameObject.SendMessage("OnTriggerEnter", bouncer.GetComponent<Collider>());
+        Assert.False(bouncer.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(gameState.PLAYING, Gc.state);
     }
 
     [Fact]
