@@ -209,7 +209,7 @@ public static class Scenes
     }
 
     static IEnumerable<GameObject> Prefabs()
-        => FenberioPool.instance ? FenberioPool.instance.prefabs.SelectMany(Tree) : Enumerable.Empty<GameObject>();
+        => Player.Objects.Select(o => o.GetComponent<FenberioPool>()).Where(p => p).SelectMany(p => p.prefabs).SelectMany(Tree);
 
     static IEnumerable<GameObject> Tree(GameObject go)
         => new[] { go }.Concat(Enumerable.Range(0, go.transform.childCount).SelectMany(i => Tree(go.transform.GetChild(i).gameObject)));
