@@ -135,7 +135,7 @@ public static class Scenes
             .GetComponent<PlayerBarBheaviour>();
         var lava = Make("LavaBehaviour", null, typeof(LavaBehaviour)).GetComponent<LavaBehaviour>();
         Make("Main Camera", null, typeof(CameraMovement));
-        var helper = Make("HelperPanel", null, typeof(HelperPanel)).GetComponent<HelperPanel>();
+        Make("HelperPanel", null, typeof(HelperPanel));
         Make("BreakController", null, typeof(BreakController));
         Make("AjustesManager", null, typeof(AjustesManager));
 
@@ -214,13 +214,9 @@ public static class Scenes
     static IEnumerable<GameObject> Tree(GameObject go)
         => new[] { go }.Concat(Enumerable.Range(0, go.transform.childCount).SelectMany(i => Tree(go.transform.GetChild(i).gameObject)));
 
-    static IEnumerable<FieldInfo> Serialized(Type type)
-        => type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly);
-
     static void Fill(Component c, bool keep)
     {
-        foreach (FieldInfo f in Serialized(c.GetType()).Where(f => f.DeclaringType.Assembly == typeof(GameController).Assembly))
+        foreach (FieldInfo f in Player.Serialized(c.GetType()).Where(f => f.DeclaringType.Assembly == typeof(GameController).Assembly))
         {
             object v = f.GetValue(c);
             if (typeof(Object).IsAssignableFrom(f.FieldType))
@@ -265,7 +261,7 @@ public static class Scenes
         }
         else if (type.IsClass && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type))
         {
-            foreach (FieldInfo f in Serialized(type).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)))
+            foreach (FieldInfo f in Player.Serialized(type).Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)))
                 f.SetValue(v, Empty(f.GetValue(v), f.FieldType));
         }
         return v;
@@ -279,8 +275,6 @@ public static class Scenes
             go = Make(name);
             go.SetActive(false);
         }
-        else if (typeof(Transform).IsAssignableFrom(type))
-            go = Make(name, null, type);
         else if (typeof(Component).IsAssignableFrom(type))
             go = Make(name, null, type);
         else
@@ -291,7 +285,7 @@ public static class Scenes
         }
         if (keep)
             Player.MakePrefab(go);
-        return type == typeof(GameObject) ? go : typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type);
+        return type == typeof(GameObject) ? go : go.GetComponent(type);
     }
 
     /// <summary>Scene values never name engine objects; those are built or filled here.</summary>

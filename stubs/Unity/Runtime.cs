@@ -176,10 +176,11 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public bool mute;
-        public bool isPlaying;
         public AudioClip lastPlayed;
 
-        public void Play() => isPlaying = true;
+        public void Play()
+        {
+        }
 
         public void PlayOneShot(AudioClip clip) => lastPlayed = clip;
     }
