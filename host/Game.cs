@@ -38,7 +38,9 @@ public class Game
         switch (words[0])
         {
             case "wait":
-                Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+                if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds))
+                    return "usage: wait SECONDS";
+                Run(seconds);
                 break;
             case "left":
             case "right":
@@ -52,7 +54,11 @@ public class Game
                 Run(0.25f);
                 break;
             case "click":
-                Click(words[1]);
+                if (words.Length < 2)
+                    return "usage: click NAME";
+                string refused = Click(words[1]);
+                if (refused != null)
+                    return refused;
                 Run(Frame);
                 break;
             case "status":
@@ -63,21 +69,28 @@ public class Game
         return Status();
     }
 
-    void Click(string button)
+    /// <summary>Presses a button only while it is on screen, as a touch would; else answers why not.</summary>
+    string Click(string button)
     {
         UIController ui = UIController.instance;
-        switch (button)
+        bool menu = ui.menuPanel.activeSelf && !ui.loadingPanelBackground.gameObject.activeSelf && !ui.loadingPanelOnReset.gameObject.activeSelf;
+        var buttons = new Dictionary<string, (bool shown, Action press)>
         {
-            case "play": ui.OnClickStartPlay(); break;
-            case "levels": ui.ShowLevelPanel(); break;
-            case "continue": ui.OnClickContinueAfterLevelUp(); break;
-            case "settings": ui.OnClickAjustes(); break;
-            case "back": ui.OnClickBackFromAjustes(); break;
-            case "video": ui.OnClickStuckVideo(); break;
-            case "novideo": ui.OnClick_CancelVideo(); break;
-            case "forcelevel": HelperPanel.instance.OnClickPanel(); break;
-            default: Console.WriteLine("no button " + button); break;
-        }
+            ["play"] = (menu, ui.OnClickStartPlay),
+            ["levels"] = (menu, ui.ShowLevelPanel),
+            ["settings"] = (menu, ui.OnClickAjustes),
+            ["continue"] = (ui.newLevelPanel.activeSelf, ui.OnClickContinueAfterLevelUp),
+            ["back"] = (AjustesManager.instance.panel.activeSelf, ui.OnClickBackFromAjustes),
+            ["video"] = (ui.stuckPanel.activeSelf, ui.OnClickStuckVideo),
+            ["novideo"] = (ui.stuckPanel.activeSelf, ui.OnClick_CancelVideo),
+            ["forcelevel"] = (ui.devPanel.activeSelf, HelperPanel.instance.OnClickPanel),
+        };
+        if (!buttons.TryGetValue(button, out var b))
+            return "no button " + button;
+        if (!b.shown)
+            return "not on screen: " + button;
+        b.press();
+        return null;
     }
 
     public string Status()
