@@ -37,7 +37,11 @@ public abstract class Harness : IDisposable
         return p;
     }
 
-    public void Dispose() => Directory.SetCurrentDirectory(Path.GetTempPath());
+    public void Dispose()
+    {
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        Directory.Delete(dir, true);
+    }
 
     protected static GameController Gc => GameController.instance;
     protected static UIController Ui => UIController.instance;
