@@ -121,9 +121,7 @@ public class GameController : MonoBehaviour
         var xx = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.y);
         var yy = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.x);
         currentHole = SceneGenerator.instance.holesInGame.Find(h => h.x == yy && h.y == xx);
-        // Dereferences currentHole before the null check below, so a step onto a position with no
-        // hole needs tutorial mode off.
-        if (tutorialEnabled && this.currentHole.data.tutorialID > 0)
+        if (tutorialEnabled && this.currentHole != null && this.currentHole.data.tutorialID > 0)
         {
             UIController.instance.TutorialStepCompleted();
         }
@@ -182,7 +180,7 @@ public class GameController : MonoBehaviour
             if (before.artifact != ArtifactType.NONE)
             {
             
-                if (before.artifact == ArtifactType.SLOW_WALL && currentHole.data.type == HoleType.OPENED && currentQuest.type == QuestType.SLOW_WALL)
+                if (before.artifact == ArtifactType.SLOW_WALL && currentHole != null && currentHole.data.type == HoleType.OPENED && currentQuest.type == QuestType.SLOW_WALL)
                 {
                     before.helper.gameObject.SetActive(false);
                     this.currentQuestValue++;
@@ -190,7 +188,7 @@ public class GameController : MonoBehaviour
                     UIController.instance.UpdateQuest();
                     UIController.instance.ShowLeftQuestLabel();
                 }
-                if (before.artifact == ArtifactType.LAUNCHER && currentHole.data.type == HoleType.OPENED && currentQuest.type == QuestType.LAUNCHER)
+                if (before.artifact == ArtifactType.LAUNCHER && currentHole != null && currentHole.data.type == HoleType.OPENED && currentQuest.type == QuestType.LAUNCHER)
                 {
                     before.helper.gameObject.SetActive(false);
                     this.currentQuestValue++;
@@ -424,13 +422,15 @@ public class GameController : MonoBehaviour
     }
 
     /// <summary>
-    /// Experience restarts at 0 on each new level; both values are saved immediately.
+    /// Experience restarts at 0 on each new level; both values are saved immediately. "qid" is
+    /// deleted, as in ForceLevel, since it indexes the old level's quest list.
     /// </summary>
     public void OnLevelUp()
     {
         currentExp = 0;
         currentLevel++;
         
+        PlayerPrefs.DeleteKey("qid");
         PlayerPrefs.SetInt("exp",currentExp);
         PlayerPrefs.SetInt("lvl", currentLevel);
         UIController.instance.UpdateLevel();
@@ -518,6 +518,7 @@ public class GameController : MonoBehaviour
         {
             OnlineDebug(false, "www.text:" + www.text);
         }
+        www.Dispose();
     }
     public void ReportNewLevel()
     {
@@ -536,7 +537,7 @@ public class GameController : MonoBehaviour
         
         WWW www = new WWW(urlBase+"/reportnewlevel/", wf);
         yield return www;
-        
+        www.Dispose();
 
     }
     
@@ -551,7 +552,7 @@ public class GameController : MonoBehaviour
         
         WWW www = new WWW(urlBase+"/videofornewlevel/", wf);
         yield return www;
-        
+        www.Dispose();
 
     }
     public void OnlineDebug(bool error, string msg)

@@ -56,8 +56,8 @@ public class HelperPanel : MonoBehaviour
 
     public void SetPanel(bool set)
     {
-        // Shows data of the previous level, so at level 0 this indexes -1 and throws.
-        UpdateLabels(GameController.instance.currentLevel-1);
+        // Shows data of the previous level; at level 0 there is none, so level 0's own.
+        UpdateLabels(Mathf.Max(GameController.instance.currentLevel-1, 0));
         panel.SetActive(set);
     }
 

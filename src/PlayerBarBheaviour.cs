@@ -56,11 +56,11 @@ public class PlayerBarBheaviour : MonoBehaviour
     {
         if (enable)
         {
-            gameObject.layer = lightOn;
+            gameObject.layer = (int)Mathf.Log(lightOn.value, 2);
         }
         else
         {
-            gameObject.layer = lightOff;
+            gameObject.layer = (int)Mathf.Log(lightOff.value, 2);
         }
     }
 

@@ -537,13 +537,13 @@ public class SceneGenerator : MonoBehaviour
             }
             poolLists.RemoveAt(2);
         }
-        // The loop stops at i > 0, so element 0 is never recycled here. Items are not removed from
-        // the list after being recycled.
-        for (int i = toRecicleItems.Count - 1; i > 0; i--)
+        // Recycled items leave the list, so each is recycled once.
+        for (int i = toRecicleItems.Count - 1; i >= 0; i--)
         {
             if (toRecicleItems[i].transform.position.y < height - 45)
             {
                 FenberioPool.instance.Recycle(toRecicleItems[i]);
+                toRecicleItems.RemoveAt(i);
             }
         }
 
@@ -1095,7 +1095,7 @@ public class SceneGenerator : MonoBehaviour
 
                 SlotCase sc = null;
                 SlotType type = SlotType.FREE;
-                type = slotCases[prevId].type;
+                type = IsFreeInCurrentZone(j, i) ? SlotType.FREE : SlotType.WALL;
                 HoleSide side = GetSide(i, j);
 
                 bool isOk = false;

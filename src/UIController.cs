@@ -394,7 +394,7 @@ public class UIController : MonoBehaviour
                 leftTimeCenterLabel.transform.localScale = Vector3.one * size;
                 leftTimeCenterLabel.color = color;
                 // The punch adds 0.15 on top of the curve size, so each tick briefly bulges.
-                leftTimeCenterLabel.transform.DOPunchScale(Vector3.one * (size + 0.15f), 0.3f, 5, 0.2f);
+                leftTimeCenterLabel.transform.DOPunchScale(Vector3.one * 0.15f, 0.3f, 5, 0.2f);
             }
 
             yield return null;

@@ -84,6 +84,13 @@ public class ArtifactTests : Harness
         StepOnto(launcher);
         StepOnto(Hole(h => h.y == launcher.y + 2));
         Assert.Equal(1, Gc.currentQuestValue);
+
+        // Landing where no hole is, from a launcher and with the tutorial on, counts nothing.
+        Gc.tutorialEnabled = true;
+        StepOnto(launcher);
+        StepOnto(new GameHoleData(PickUpType.NONE, ArtifactType.NONE, null, 0, launcher.y + 2));
+        Assert.Null(Gc.currentHole);
+        Assert.Equal(1, Gc.currentQuestValue);
     }
 
     [Fact]

@@ -253,6 +253,11 @@ public class ProgressTests : Harness
         game.Run(0.3f);
         Assert.False(HelperPanel.instance.panel.activeSelf);
         Assert.Single(Directory.GetFiles(".", "levelUp_1_*.png"));
+
+        Gc.currentLevel = 0;
+        Ui.StartCoroutine("TakeScreenShoot");
+        game.Run(0.15f);
+        Assert.True(HelperPanel.instance.panel.activeSelf);
     }
 
     [Fact]

@@ -34,6 +34,13 @@ public class RulesTests : Harness
         Gc.ChargeQuest();
         Assert.Equal(QuestType.LAVA_FLOOR, Gc.currentQuest.type);
         Assert.Equal(2, PlayerPrefs.GetInt("qid"));
+
+        Launch(level: 5, questId: 3);
+        Gc.levels[6].quests.RemoveRange(2, 2);
+        Gc.OnLevelUp();
+        Ui.justLeveled = true;
+        Gc.ChargeQuest();
+        Assert.Equal(QuestType.SLOW_WALL, Gc.currentQuest.type);
     }
 
     [Fact]

@@ -108,6 +108,10 @@ public class RunTests : Harness
         Assert.DoesNotContain(Sg.poolLists.Skip(1), l => l.items.Contains(first));
         Assert.Contains(first, Sg.poolLists[0].items);
         Assert.True(first.gameObject.activeSelf);
+
+        for (int i = 0; i < 6; i++)
+            Sg.CreateZoneForGame(-1, true);
+        Assert.DoesNotContain(Sg.toRecicleItems, p => p.transform.position.y < Sg.height - 45);
     }
 
     [Fact]

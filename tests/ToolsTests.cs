@@ -92,6 +92,7 @@ public class ToolsTests : Harness
         Assert.Equal(3, Sg.slotCases.Count);
         Assert.Equal(180, added.rotation.y);
 
+        Sg.zones[0].ids[1].ids[1] = -1;
         Sg.UpdateCurrentZoneCases();
         Assert.Equal(2, Sg.zones[0].ids[1].ids[1]);
     }

@@ -139,7 +139,7 @@ namespace UnityEngine
     }
 
     /// <summary>Posts the form at once and is done before the next frame.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
 
@@ -162,6 +162,11 @@ namespace UnityEngine
         }
 
         public override bool keepWaiting => false;
+
+        /// <summary>Holds nothing native here: the response is read in the constructor.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class Light : Behaviour

@@ -117,6 +117,8 @@ namespace UnityEngine
     public static class Mathf
     {
         public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static int Max(int a, int b) => Math.Max(a, b);
+        public static float Log(float f, float p) => (float)Math.Log(f, p);
     }
 
     public static class Random
