@@ -1091,7 +1091,6 @@ public class SceneGenerator : MonoBehaviour
                 Connection currentConnection = GetConnections(j, i);
                 // Columns 0 and 9 touch the side walls and are treated as ramps.
                 bool isRamp = (j == 0 || j == 9);
-                int prevId = zones[currentZone].ids[i].ids[j];
 
                 SlotCase sc = null;
                 SlotType type = SlotType.FREE;
