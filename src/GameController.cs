@@ -116,11 +116,9 @@ public class GameController : MonoBehaviour
         currentPoints++;
         StaticVars.lastMovements++;
         var before = this.currentHole;
-        // Grid x comes from world x and grid y from world y; the names xx and yy hold them the
-        // other way round.
-        var xx = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.y);
-        var yy = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.x);
-        currentHole = SceneGenerator.instance.holesInGame.Find(h => h.x == yy && h.y == xx);
+        var y = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.y);
+        var x = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.x);
+        currentHole = SceneGenerator.instance.holesInGame.Find(h => h.x == x && h.y == y);
         if (tutorialEnabled && this.currentHole != null && this.currentHole.data.tutorialID > 0)
         {
             UIController.instance.TutorialStepCompleted();
@@ -228,9 +226,9 @@ public class GameController : MonoBehaviour
     /// </summary>
     public void UpdateHole()
     {
-        var xx = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.y);
-        var yy = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.x);
-        currentHole = SceneGenerator.instance.holesInGame.Find(h => h.x == yy && h.y == xx);
+        var y = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.y);
+        var x = Mathf.RoundToInt(PlayerBarBheaviour.instance.transform.position.x);
+        currentHole = SceneGenerator.instance.holesInGame.Find(h => h.x == x && h.y == y);
         
     }
     /// <summary>
@@ -265,7 +263,6 @@ public class GameController : MonoBehaviour
         {
             currentQuest = levels[currentLevel].quests[PlayerPrefs.GetInt("qid",0)];
             var oldQuest = currentQuest.type;
-            var newQuest = QuestType.COLLECT_COINS;
             var i = 0;
             
             // Rerolls until the quest type differs from the previous one, except on level 0; a
