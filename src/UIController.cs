@@ -351,7 +351,7 @@ public class UIController : MonoBehaviour
         progressBarLabel.text = I2.Loc.ScriptLocalization.Get(txt.text).Replace("*", GameController.instance.currentQuestValue.ToString() + "/" + GameController.instance.targetQuestValue.ToString());
 
         // BARRA
-        bar.DOValue(((float) GameController.instance.currentQuestValue) / ((float) GameController.instance.targetQuestValue), 0.2f);
+        bar.DOValue((float) GameController.instance.currentQuestValue / GameController.instance.targetQuestValue, 0.2f);
 
         // Reaching or passing the target completes the quest; GameController handles the rest.
         if (GameController.instance.currentQuestValue >= GameController.instance.targetQuestValue)
@@ -368,8 +368,7 @@ public class UIController : MonoBehaviour
         progressBarLabel.text = (GameController.instance.currentExp).ToString() + "/" + GameController.instance.levels[GameController.instance.currentLevel].neededExp + " XP";
 
         // BARRA DE EXP
-        float barTargetValue = ((float) GameController.instance.currentExp) / ((float) GameController.instance.levels[GameController.instance.currentLevel].neededExp);
-        progressBarLabel.text = (GameController.instance.currentExp).ToString() + "/" + GameController.instance.levels[GameController.instance.currentLevel].neededExp + " XP";
+        float barTargetValue = (float) GameController.instance.currentExp / GameController.instance.levels[GameController.instance.currentLevel].neededExp;
         bar.value = barTargetValue;
     }
 
@@ -516,7 +515,7 @@ public class UIController : MonoBehaviour
                     StaticVars.lastGainedExp--;
                 }
 
-                float barTargetValue = ((float) GameController.instance.currentExp) / ((float) GameController.instance.levels[GameController.instance.currentLevel].neededExp);
+                float barTargetValue = (float) GameController.instance.currentExp / GameController.instance.levels[GameController.instance.currentLevel].neededExp;
                 progressBarLabel.text = (GameController.instance.currentExp).ToString() + "/" + GameController.instance.levels[GameController.instance.currentLevel].neededExp + " XP";
                 bar.value = barTargetValue;
 
@@ -625,7 +624,6 @@ public class UIController : MonoBehaviour
         // Watching the full video counts the failed quest as complete, which adds the 150 XP in
         // ShowExpPanel.
         StaticVars.completedQuest = true;
-        stuckPanel.SetActive(false);
         stuckPanel.SetActive(false);
         GameController.instance.ReportData(2);
         StartCoroutine("UpdateExperienceBar");
