@@ -128,7 +128,7 @@ public class SceneGenerator : MonoBehaviour
     }
 
     [ContextMenu("UpdateIDS")]
-    public void AddBeforeAndAfterSlot()
+    public void UpdateIDS()
     {
         int i = 0;
         foreach (SlotCase sl in slotCases)
@@ -1059,17 +1059,17 @@ public class SceneGenerator : MonoBehaviour
             {
                 IdsFile ids = zd.ids[zd.ids.Count - 1];
                 int i = 0;
-                bool isLast = true;
+                bool isConnected = true;
                 foreach (int id in ids.ids)
                 {
                     if (slotCases[id].type != zone.connectionFile[i] || zd.tutorialZone)
                     {
-                        isLast = false;
+                        isConnected = false;
 
                     }
                     i++;
                 }
-                if (isLast)
+                if (isConnected)
                 {
                     zone.connectedZones.Add(zd.id);
                 }
@@ -1093,8 +1093,7 @@ public class SceneGenerator : MonoBehaviour
                 bool isRamp = (j == 0 || j == 9);
 
                 SlotCase sc = null;
-                SlotType type = SlotType.FREE;
-                type = IsFreeInCurrentZone(j, i) ? SlotType.FREE : SlotType.WALL;
+                SlotType type = IsFreeInCurrentZone(j, i) ? SlotType.FREE : SlotType.WALL;
                 HoleSide side = GetSide(i, j);
 
                 bool isOk = false;
@@ -1130,7 +1129,6 @@ public class SceneGenerator : MonoBehaviour
     {
         Connection currentConnection = GetConnections(x, y);
         bool isUpdated = false;
-        int i = 0;
         int j = 0;
 
         bool isRamp = (x == 0 || x == 9);
@@ -1147,7 +1145,6 @@ public class SceneGenerator : MonoBehaviour
                     isUpdated = true;
 
                     Debug.LogWarning("Caso Actualizado." + j);
-                    i++;
                 }
             }
             j++;

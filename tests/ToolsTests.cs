@@ -56,7 +56,7 @@ public class ToolsTests : Harness
     {
         Launch();
         Sg.slotCases.Reverse();
-        Sg.AddBeforeAndAfterSlot();
+        Sg.UpdateIDS();
         Assert.Equal(new[] { 0, 1 }, Sg.slotCases.Select(c => c.id));
         Assert.Equal(SlotType.WALL, Sg.slotCases[0].type);
     }
